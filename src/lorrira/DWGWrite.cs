@@ -306,11 +306,6 @@ namespace lorrira
                 {
                     using (Database db = new Database())
                     {
-                        // bOk is set as soon as the database exists. Exceptions after that point
-                        // are caught below and not rethrown, so true does not prove that SaveAs
-                        // ran.
-                        bOk = true;
-
                         DatabaseSummaryInfoBuilder sinfoBldr = new DatabaseSummaryInfoBuilder(db.SummaryInfo);
                         sinfoBldr.Title = "Cameo";
                         sinfoBldr.Author = "Cameo";
@@ -364,8 +359,9 @@ namespace lorrira
                             ConvertEntList( ref DB, ref EnTl,  model);
                         }
 
-                        // do this last
+                        // do this last; bOk is set only once SaveAs has written the file
                         db.SaveAs(fileName, saveType, dv, true, 16);
+                        bOk = true;
                     }
                 }
                 catch
