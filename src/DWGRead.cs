@@ -109,6 +109,7 @@ public class DWGRead
                     }
                 }
             }
+            pTableLayers.Dispose();
         }
         else
         {
@@ -304,23 +305,25 @@ public class DWGRead
                 case "AcDb2LineAngularDimension":
                 case "AcDbOrdinateDimension":
                 case "AcDb3PointAngularDimension":
+                    DBObjectCollection objSet = new DBObjectCollection();
                     try
                     {
-                        DBObjectCollection objSet = new DBObjectCollection();
                         pDwg.Explode(objSet);
                         int i, n = objSet.Count;
                         for (i = 0; i < n; i++)
                         {
                             Teigha.DatabaseServices.Entity pPart = (Teigha.DatabaseServices.Entity)(objSet[i]);
                             ConvertEntity(ref DB, ref EL, ref pPart, ref pDb);
+                            // Disposing the collection does not dispose the parts it holds.
+                            pPart.Dispose();
                         }
                         // If an explode throws, the catch below drops the whole entity, and
                         // reading continues with the next one.
-                        objSet.Dispose();
                     }
                     catch
                     {
                     }
+                    objSet.Dispose();
                     break;
                 // The types listed below, and any unlisted type, are skipped without adding
                 // anything.
@@ -490,7 +493,8 @@ public class DWGRead
                 // disposed inside this block for that reason.
                 using (var services = new Teigha.Runtime.Services())
                 {
-                    pDb = new Teigha.DatabaseServices.Database(false, false);
+                    // The database is disposed by this using also when the read or a conversion throws.
+                    using (pDb = new Teigha.DatabaseServices.Database(false, false))
                     if (pDb != null)
                     {
                         // The trailing empty string is passed as the password argument.
@@ -518,6 +522,7 @@ public class DWGRead
                                 nTotalLayers++;
                             }
                         }
+                        pTableLayers.Dispose();
 
 
 

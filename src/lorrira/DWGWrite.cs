@@ -96,8 +96,9 @@ namespace lorrira
             // Entities are appended to space before their properties are set, so they already
             // belong to the database when AssignProperties reads pDWG.Database.
             using (BlockTableRecord space = (BlockTableRecord)blockTableId.GetObject(OpenMode.ForWrite))
-            using (Teigha.DatabaseServices.Database pDB = space.Database)
             {
+                // The database is SaveDWGCore's working database, which disposes it after the save.
+                Teigha.DatabaseServices.Database pDB = space.Database;
                 int nKind = pE.GetKind();
 
                 switch (nKind)
@@ -229,6 +230,7 @@ namespace lorrira
 
                                 AssignProperties( ref DB, ref pD, ref pE);
                             }
+                            bt.Dispose();
                         }
                         break;
                     case 7:
@@ -351,6 +353,7 @@ namespace lorrira
                                     ConvertEntList(ref DB, ref EList, blkIdResult);
                                 }
                             }
+                            pBT.Dispose();
 
                             ObjectId model = bt[BlockTableRecord.ModelSpace];
 

@@ -129,6 +129,7 @@ namespace Teigha.DatabaseServices
         private readonly LayerTable m_Layers = new LayerTable();
         private readonly BlockTable m_Blocks = new BlockTable();
         private readonly LinetypeTable m_Linetypes = new LinetypeTable();
+        private bool m_Disposed;
 
         public Database(bool buildDefaultDrawing, bool noDocument)
         {
@@ -169,14 +170,19 @@ namespace Teigha.DatabaseServices
             Dxf.Read(this, fileName);
         }
 
-        /// <summary>Writes the drawing as ASCII DXF, whatever the extension and save type.</summary>
+        /// <summary>Writes the drawing as ASCII DXF, whatever the extension and save type; a disposed database throws.</summary>
         public void SaveAs(string fileName, SaveType saveType, DwgVersion version, bool saveThumbnail, int precision)
         {
+            if (m_Disposed)
+            {
+                throw new ObjectDisposedException("Database");
+            }
             Dxf.Write(this, fileName);
         }
 
         public void Dispose()
         {
+            m_Disposed = true;
         }
     }
 
