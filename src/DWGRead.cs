@@ -87,11 +87,11 @@ public class DWGRead
         //
         // assign color attribute
         //
-        if ((int)(pDwg.Color.ColorMethod) == (int)ColorMethod.ByLayer)
+        if (pDwg.Color.ColorMethod == ColorMethod.ByLayer)
         {
             ObjectId ObjLayerId = pDwg.LayerId;
 
-            LayerTable pTableLayers = (LayerTable)((pDb.LayerTableId).GetObject(OpenMode.ForRead));
+            LayerTable pTableLayers = (LayerTable)pDb.LayerTableId.GetObject(OpenMode.ForRead);
             if (pTableLayers.Has(ObjLayerId))
             {
                 foreach (ObjectId id in pTableLayers)
@@ -156,26 +156,20 @@ public class DWGRead
         pLorrira.SetLayer(layer);
     }
     //------------------------------------------------------------------------
-    private static void ConvertEntity(ref DBase DB, ref EntList EL, ref Teigha.DatabaseServices.Entity pDwgEnt, ref Teigha.DatabaseServices.Database pDb)
+    private static void ConvertEntity(ref DBase DB, ref EntList EL, ref Teigha.DatabaseServices.Entity pDwg, ref Teigha.DatabaseServices.Database pDb)
     {
         try
         {
-
-            Teigha.DatabaseServices.Entity pDwg = pDwgEnt;
-
-
-            String name;
-            name = pDwg.GetRXClass().Name;
+            String name = pDwg.GetRXClass().Name;
 
            
             switch (name)
             {
                 case "AcDbLine":
                     {
-                        Teigha.DatabaseServices.Line PLine;
-                        PLine = (Teigha.DatabaseServices.Line)pDwg;
-                        Point2D p1 = new Point2D(PLine.StartPoint.X, PLine.StartPoint.Y);
-                        Point2D p2 = new Point2D(PLine.EndPoint.X, PLine.EndPoint.Y);
+                        Teigha.DatabaseServices.Line pDwgLine = (Teigha.DatabaseServices.Line)pDwg;
+                        Point2D p1 = new Point2D(pDwgLine.StartPoint.X, pDwgLine.StartPoint.Y);
+                        Point2D p2 = new Point2D(pDwgLine.EndPoint.X, pDwgLine.EndPoint.Y);
                         Entity pLorrira = new Line2D();
                         pLorrira.SetPoint(0, p1);
                         pLorrira.SetPoint(1, p2);
@@ -240,20 +234,20 @@ public class DWGRead
                     break;
                 case "AcDbMInsertBlock":
                     {
-                        Teigha.DatabaseServices.MInsertBlock pAInsertBlock = (Teigha.DatabaseServices.MInsertBlock)pDwg;
-                        Point2D p = new Point2D(pAInsertBlock.Position.X, pAInsertBlock.Position.Y);
+                        Teigha.DatabaseServices.MInsertBlock pMInsertBlock = (Teigha.DatabaseServices.MInsertBlock)pDwg;
+                        Point2D p = new Point2D(pMInsertBlock.Position.X, pMInsertBlock.Position.Y);
                         // Only position, rotation, X/Y scale and block name are carried over to
                         // the insert.
-                        double rotation = pAInsertBlock.Rotation;
-                        double scaleX = pAInsertBlock.ScaleFactors.X;
-                        double scaleY = pAInsertBlock.ScaleFactors.Y;
-                        String blkName = pAInsertBlock.Name;
+                        double rotation = pMInsertBlock.Rotation;
+                        double scaleX = pMInsertBlock.ScaleFactors.X;
+                        double scaleY = pMInsertBlock.ScaleFactors.Y;
+                        String blkName = pMInsertBlock.Name;
                         Entity pLorrira = new Insert2D();
                         pLorrira.SetPoint(0, p);
-                        ((Insert2D)(pLorrira)).SetAngle(rotation);
-                        ((Insert2D)(pLorrira)).SetScaleX(scaleX);
-                        ((Insert2D)(pLorrira)).SetScaleY(scaleY);
-                        ((Insert2D)(pLorrira)).SetName(blkName);
+                        ((Insert2D)pLorrira).SetAngle(rotation);
+                        ((Insert2D)pLorrira).SetScaleX(scaleX);
+                        ((Insert2D)pLorrira).SetScaleY(scaleY);
+                        ((Insert2D)pLorrira).SetName(blkName);
                         AssignBaseProperties(ref DB, ref pLorrira, ref pDwg, ref pDb);
                         EL.Add(ref pLorrira);
                     }
@@ -268,10 +262,10 @@ public class DWGRead
                         String blkName = pBlkRef.Name;
                         Entity pLorrira = new Insert2D();
                         pLorrira.SetPoint(0, p);
-                        ((Insert2D)(pLorrira)).SetAngle(rotation);
-                        ((Insert2D)(pLorrira)).SetScaleX(scaleX);
-                        ((Insert2D)(pLorrira)).SetScaleY(scaleY);
-                        ((Insert2D)(pLorrira)).SetName(blkName);
+                        ((Insert2D)pLorrira).SetAngle(rotation);
+                        ((Insert2D)pLorrira).SetScaleX(scaleX);
+                        ((Insert2D)pLorrira).SetScaleY(scaleY);
+                        ((Insert2D)pLorrira).SetName(blkName);
                         AssignBaseProperties(ref DB, ref pLorrira, ref pDwg, ref pDb);
                         EL.Add(ref pLorrira);
                     }
@@ -287,9 +281,9 @@ public class DWGRead
                         String txt = pDwgText.TextString;
                         Entity pLorrira = new Text2D();
                         pLorrira.SetPoint(0, p);
-                        ((Text2D)(pLorrira)).SetAngle(rotation);
-                        ((Text2D)(pLorrira)).SetHeight(height);
-                        ((Text2D)(pLorrira)).SetText(txt);
+                        ((Text2D)pLorrira).SetAngle(rotation);
+                        ((Text2D)pLorrira).SetHeight(height);
+                        ((Text2D)pLorrira).SetText(txt);
                         AssignBaseProperties(ref DB, ref pLorrira, ref pDwg, ref pDb);
                         EL.Add(ref pLorrira);
                     }
@@ -312,7 +306,7 @@ public class DWGRead
                         int i, n = objSet.Count;
                         for (i = 0; i < n; i++)
                         {
-                            Teigha.DatabaseServices.Entity pPart = (Teigha.DatabaseServices.Entity)(objSet[i]);
+                            Teigha.DatabaseServices.Entity pPart = (Teigha.DatabaseServices.Entity)objSet[i];
                             ConvertEntity(ref DB, ref EL, ref pPart, ref pDb);
                             // Disposing the collection does not dispose the parts it holds.
                             pPart.Dispose();
@@ -365,10 +359,9 @@ public class DWGRead
     //------------------------------------------------------------------------
     private static ObjectId GetModelSpaceObjectId(ref Teigha.DatabaseServices.Database pDb)
     {
-        ObjectId id;
-        id = new ObjectId();
+        ObjectId id = new ObjectId();
 
-        BlockTable pBlockTable = (BlockTable)((pDb.BlockTableId).GetObject(OpenMode.ForRead));
+        BlockTable pBlockTable = (BlockTable)pDb.BlockTableId.GetObject(OpenMode.ForRead);
         try
         {
             foreach (ObjectId BlockId in pBlockTable)
@@ -393,15 +386,14 @@ public class DWGRead
         return id;
     }
     //------------------------------------------------------------------------
-    private static void ConvertDWGEntityList(ref DBase DB, ref EntList EL, ObjectId idBlockTable, ref Teigha.DatabaseServices.Database pDb)
+    private static void ConvertDWGEntityList(ref DBase DB, ref EntList EL, ObjectId idBlockRecord, ref Teigha.DatabaseServices.Database pDb)
     {
-        using (BlockTableRecord SideRecord = (BlockTableRecord)idBlockTable.GetObject(OpenMode.ForRead))
+        using (BlockTableRecord BlockRecord = (BlockTableRecord)idBlockRecord.GetObject(OpenMode.ForRead))
         {
-            foreach (ObjectId Id in SideRecord)
+            foreach (ObjectId Id in BlockRecord)
             {
                 ConvertEntity(ref DB, ref EL, Id, ref pDb);
             }
-            return;
         }
     }
     //------------------------------------------------------------------------
@@ -506,7 +498,7 @@ public class DWGRead
                         //
 
                         Teigha.DatabaseServices.ObjectId tableId = pDb.LayerTableId;
-                        LayerTable pTableLayers = (LayerTable)((tableId).GetObject(OpenMode.ForRead));
+                        LayerTable pTableLayers = (LayerTable)tableId.GetObject(OpenMode.ForRead);
 
                         // Layers are numbered 0, 1, 2 and so on, in layer-table order.
                         // AssignBaseProperties maps each entity's layer name back to these
@@ -534,11 +526,11 @@ public class DWGRead
                         tableId = pDb.BlockTableId;
                         // Blocks are defined before model space is read, so the block names used
                         // by inserts already exist as definitions.
-                        using (BlockTable pTableBlocks = (BlockTable)((tableId).GetObject(OpenMode.ForRead)))
+                        using (BlockTable pTableBlocks = (BlockTable)tableId.GetObject(OpenMode.ForRead))
                         {
                             foreach (ObjectId id_ in pTableBlocks)
                             {
-                                using (BlockTableRecord block = (BlockTableRecord)((id_).GetObject(OpenMode.ForRead)))
+                                using (BlockTableRecord block = (BlockTableRecord)id_.GetObject(OpenMode.ForRead))
                                 {
                                     String blockName=block.Name;
                                     // Names starting with '*' (model space, paper space and the
@@ -573,9 +565,9 @@ public class DWGRead
                         }
 
 
-                        if ((pDb) != null)
+                        if (pDb != null)
                         {
-                            (pDb).Dispose();
+                            pDb.Dispose();
                             pDb = null;
                         }
                     }
