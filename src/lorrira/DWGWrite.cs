@@ -16,12 +16,11 @@ namespace lorrira
         /// </summary>
         private static ObjectId getLayer(Database pDb, string  name)
         {
-            LayerTable layerTable;
             ObjectId layerId = pDb.LayerTableId;
-                layerTable = (LayerTable)layerId.GetObject(OpenMode.ForWrite);
+            LayerTable layerTable = (LayerTable)layerId.GetObject(OpenMode.ForWrite);
             if (layerTable.Has(name))
             {
-                    layerId = layerTable[name];
+                layerId = layerTable[name];
             }
             else
             {
@@ -34,8 +33,7 @@ namespace lorrira
                     layerTableRecord.Name = name;
                     layerTableRecord.Color = Color.FromColorIndex(ColorMethod.ByAci, nColorIndex);
 
-                    LinetypeTable linetypeTable;
-                    linetypeTable = (LinetypeTable)pDb.LinetypeTableId.GetObject(OpenMode.ForWrite);
+                    LinetypeTable linetypeTable = (LinetypeTable)pDb.LinetypeTableId.GetObject(OpenMode.ForWrite);
                     ObjectId objectId = linetypeTable[strLinetype];
                     linetypeTable.Dispose();
 
@@ -74,7 +72,6 @@ namespace lorrira
             {
                 pDWG.Color = color;
             }
-            return;
         }
 
         private static Teigha.Geometry.Point3d DWGPoint(Point2D dp)
@@ -91,11 +88,11 @@ namespace lorrira
         ///  ConvertEntity
         ///
         ///
-        private static void ConvertEntity(ref DBase DB, ref Entity pE, ObjectId blockTableId )
+        private static void ConvertEntity(ref DBase DB, ref Entity pE, ObjectId blockRecordId )
         {
             // Entities are appended to space before their properties are set, so they already
             // belong to the database when AssignProperties reads pDWG.Database.
-            using (BlockTableRecord space = (BlockTableRecord)blockTableId.GetObject(OpenMode.ForWrite))
+            using (BlockTableRecord space = (BlockTableRecord)blockRecordId.GetObject(OpenMode.ForWrite))
             {
                 // The database is SaveDWGCore's working database, which disposes it after the save.
                 Teigha.DatabaseServices.Database pDB = space.Database;
@@ -182,7 +179,7 @@ namespace lorrira
                             {
                                 Teigha.DatabaseServices.Arc pTArc = new Teigha.DatabaseServices.Arc();
                                 pTArc.SetDatabaseDefaults(pDB);
-                            space.AppendEntity(pTArc);
+                                space.AppendEntity(pTArc);
 
                                 pTArc.Center = DWGPoint(Center);
                                 // DWG arcs run counterclockwise from StartAngle to EndAngle, so a
@@ -190,12 +187,12 @@ namespace lorrira
                                 // swapped. Start 1.0 with extent -0.5 becomes start 0.5, end 1.0.
                                 if (AngExtent < 0)
                                 {
-                                    pTArc.StartAngle = StartAng + AngExtent; // startang analysis
+                                    pTArc.StartAngle = StartAng + AngExtent;
                                     pTArc.EndAngle = StartAng;
                                 }
                                 else
                                 {
-                                    pTArc.StartAngle = StartAng; // startang analysis
+                                    pTArc.StartAngle = StartAng;
                                     pTArc.EndAngle = StartAng + AngExtent;
                                 }
                                 pTArc.Radius = DWGLength(Radius);
@@ -206,9 +203,9 @@ namespace lorrira
                         break;
                     case 14:
                         {
-                            lorrira.Insert2D pDBL = (lorrira.Insert2D)pE;
+                            lorrira.Insert2D pInsert = (lorrira.Insert2D)pE;
 
-                            string strName = pDBL.GetName();
+                            string strName = pInsert.GetName();
 
                             BlockTable bt = (BlockTable)pDB.BlockTableId.GetObject(OpenMode.ForWrite);
 
@@ -222,9 +219,9 @@ namespace lorrira
                                 space.AppendEntity(pBlock);
 
                                 // Z scale is fixed at 1 because the drawing is 2D.
-                                pBlock.ScaleFactors = new Teigha.Geometry.Scale3d(pDBL.GetScaleX(), pDBL.GetScaleY(), 1.0);
+                                pBlock.ScaleFactors = new Teigha.Geometry.Scale3d(pInsert.GetScaleX(), pInsert.GetScaleY(), 1.0);
 
-                                pBlock.Rotation = pDBL.GetAngle();
+                                pBlock.Rotation = pInsert.GetAngle();
 
                                 Teigha.DatabaseServices.Entity pD = pBlock;
 
@@ -258,7 +255,7 @@ namespace lorrira
         //******************************
         ///  ConvertEntList
         ///
-        private static void ConvertEntList(ref DBase DB, ref EntList pEL, ObjectId blockTableId)
+        private static void ConvertEntList(ref DBase DB, ref EntList pEL, ObjectId blockRecordId)
         {
             int n = pEL.GetCount();
 
@@ -267,7 +264,7 @@ namespace lorrira
                 Entity pEnt = pEL[i];
                 if (pEnt.IsValid())
                 {
-                    ConvertEntity( ref DB, ref pEnt, blockTableId);
+                    ConvertEntity( ref DB, ref pEnt, blockRecordId);
                 }
             }
         }
@@ -358,8 +355,8 @@ namespace lorrira
                             ObjectId model = bt[BlockTableRecord.ModelSpace];
 
                             // add all the entities to the model space
-                            EntList EnTl = DB.m_EntList;
-                            ConvertEntList( ref DB, ref EnTl,  model);
+                            EntList EL = DB.m_EntList;
+                            ConvertEntList( ref DB, ref EL,  model);
                         }
 
                         // do this last; bOk is set only once SaveAs has written the file
