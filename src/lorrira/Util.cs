@@ -9,7 +9,6 @@ namespace lorrira
         public static string GetOS()
         {
             System.OperatingSystem osInfo = System.Environment.OSVersion;
-            System.Version Ver = osInfo.Version;
 
             string OSVersion = "";
 
@@ -108,8 +107,8 @@ namespace lorrira
 
             // The input is split on ',' before any separator conversion. A comma can therefore
             // never act as a decimal separator here. "3,4" is always read as X=3, Y=4.
-            string sParms = lorrira.Util.GetToken(Input, ",", 0);
-            string sParmsD = lorrira.Util.GetToken(Input, ",", 1);
+            string sParms = Util.GetToken(Input, ",", 0);
+            string sParmsD = Util.GetToken(Input, ",", 1);
 
             // Both tokens are null or empty only when the input is empty.
             if (string.IsNullOrEmpty(sParms) && string.IsNullOrEmpty(sParmsD))
@@ -249,15 +248,14 @@ namespace lorrira
         /// </summary>
         public static void DeleteAllFiles(string path, string ext)
         {
-            ArrayList AList = new ArrayList();
+            ArrayList AList;
             Util.CollectFiles(out AList, path, ext);
 
             foreach (string szFile in AList)
             {
-                string szOldName = szFile;
                 string szNewName = Util.JustPath( szFile) + Util.JustName(szFile) + ".bak";
 
-                System.IO.File.Move(szOldName, szNewName);
+                System.IO.File.Move(szFile, szNewName);
             }
         }
     }
